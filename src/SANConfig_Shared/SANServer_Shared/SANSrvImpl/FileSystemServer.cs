@@ -71,7 +71,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			{
 				foreach (string label in roleKey.GetValueNames())
 				{
-					if (roleKey.GetValue(label).ToString() == RoleTypeEnum.ServerRoleFileSystem.ToString())
+					if (roleKey.GetValue(label).ToString() == RoleTypeEnum.fssServer.ToString())
 					{
 						rc = true;
 						break;

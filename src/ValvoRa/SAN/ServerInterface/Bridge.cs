@@ -54,7 +54,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 				System.String [] rString = rkey.GetValueNames();
 				foreach(System.String sName in rString)
 				{
-					if(rkey.GetValue(sName).ToString() == RoleTypeEnum.ISCSIBridge.ToString())
+					if(rkey.GetValue(sName).ToString() == RoleTypeEnum.iScsiBridge.ToString())
 					{
 						ISCSIBridge = true;
 						break;
@@ -203,7 +203,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			catch (ManagementException e)
 			{
 				string s = $"Error enumerating iSCSI HBAs : {e.Message}";
-				m_log.Write(s, Logger.EventSeverity.ERROR);
+				m_log.Write(s, Logger.EventSeverity.Error);
 				return false;
 			}
 			catch (Exception e)
@@ -281,7 +281,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			catch (ManagementException e)
 			{
 				string s = $"Error enumerating FC HBAs : {e.Message}";
-				m_log.Write(s, Logger.EventSeverity.ERROR);
+				m_log.Write(s, Logger.EventSeverity.Error);
 				return "";
 			}
 			catch (Exception e)

@@ -59,7 +59,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 				System.String [] rString = rkey.GetValueNames();
 				foreach(System.String sName in rString)
 				{
-					if(rkey.GetValue(sName).ToString() == RoleTypeEnum.LANGateway.ToString())
+					if(rkey.GetValue(sName).ToString() == RoleTypeEnum.snfsLanGateway.ToString())
 					{
 						isLanGw = true;
 						break;

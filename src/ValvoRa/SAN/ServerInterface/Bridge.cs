@@ -380,7 +380,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 								{
 									exposedDrives.Add(input);
 								}
-								while ((input = sr.ReadLine()) != null)
+								while (input != null && input.Trim().ToLower().IndexOf(unexposedTargets) == -1 && (input = sr.ReadLine()) != null)
 								{
 									if (input.Trim().ToLower().IndexOf(unexposedTargets) != -1)
 									{

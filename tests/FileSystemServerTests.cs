@@ -12,6 +12,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface.Tests
 		{
 			int priority;
 			Assert.False(server.FileSystemFsmListFileExists());
+			Assert.False(server.GetFileSystemServerPriority(out priority));
 			Assert.True(server.SetFileSystemServerPriority(3));
 			Assert.True(server.FileSystemFsmListFileExists());
 			Assert.Equal("testfs . 3", File.ReadAllText(SnfsConfigFile("fsmlist")).Trim());
@@ -19,6 +20,8 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface.Tests
 			Assert.Equal(3, priority);
 
 			File.WriteAllText(SnfsConfigFile("fsmlist"), "testfs");
+			Assert.False(server.GetFileSystemServerPriority(out priority));
+			File.WriteAllText(SnfsConfigFile("fsmlist"), "testfs . 12");
 			Assert.False(server.GetFileSystemServerPriority(out priority));
 		}
 

@@ -25,10 +25,11 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface.Tests
 		}
 
 		[Fact]
-		public void MalformedConfigurationIsRefusedAndNotSaved()
+		public void MalformedOrInvalidConfigurationIsRefusedAndNotSaved()
 		{
 			SANServer server = new SANServer();
 			Assert.False(server.SaveSANConfigurationFile("<SAN><Device></SAN>"));
+			Assert.False(server.SaveSANConfigurationFile("<SAN xmlns=\"http://www.minerexixmezo.com/SANcfg\">text</SAN>"));
 
 			string xml = null;
 			Assert.False(server.GetSANConfigurationFile(ref xml));

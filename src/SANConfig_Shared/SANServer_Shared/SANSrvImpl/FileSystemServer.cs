@@ -170,7 +170,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 				if (streamReader != null)
 					streamReader.Close();
 			}
-			return (true);
+			return (false);
 		}
 
 		public bool SetFileSystemServerPriority(int fsserverPriority)

@@ -699,6 +699,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
         private void ValidationCallBack(System.Object sender, System.Xml.Schema.ValidationEventArgs args)
         {
             m_log.Write(args.Message, Logger.EventSeverity.fatal);
+            throw args.Exception;
         }
         #endregion
         public bool Purge()

@@ -272,11 +272,11 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 					if ((manuf.Trim().IndexOf(@"QLogic") != -1) && (desc.Trim().IndexOf(@"Fibre") != -1) || 
 						(manuf.Trim().IndexOf(@"ATTO") != -1) && (desc.Trim().IndexOf(@"Fibre") != -1) || (manuf.Trim().IndexOf(@"LSI") != -1))
 					{
-						break;
+						return desc;
 					}
 				}
 
-				return desc;
+				return "";
 			}
 			catch (ManagementException e)
 			{

@@ -111,23 +111,23 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 					if(sr.ReadToEnd().IndexOf("Error") == -1)
 					{
 
-						RegistryKey rkLanGwPorts = Registry.LocalMachine.CreateSubKey(HBA_PORT_INFO_LOCATION);
+						RegistryKey rkIscsiPorts = Registry.LocalMachine.CreateSubKey(HBA_PORT_INFO_LOCATION);
 						String macAddr = "";
 						String ipAddr = "";
 						String subnetMask = "";
-						RegistryKey rkLanGwData = Registry.LocalMachine.OpenSubKey(GIBR_DRIVER_LOCATION);
+						RegistryKey rkDriverData = Registry.LocalMachine.OpenSubKey(GIBR_DRIVER_LOCATION);
 
 						String existingMacAddr = "";
 						String existingIpAddr = "";
 						String existingSubnetMask = "";
 						Boolean bFound = false;
 						
-						foreach(String lanGwPortName in rkLanGwPorts.GetSubKeyNames() )
+						foreach(String iscsiPortName in rkIscsiPorts.GetSubKeyNames() )
 						{
 							bFound = false;
-							using (RegistryKey rkExistingChan = rkLanGwPorts.OpenSubKey(lanGwPortName))
+							using (RegistryKey rkExistingChan = rkIscsiPorts.OpenSubKey(iscsiPortName))
 							{
-								existingMacAddr = lanGwPortName;
+								existingMacAddr = iscsiPortName;
 								existingSubnetMask = "";
 								foreach (String value in rkExistingChan.GetValueNames())
 								{
@@ -144,13 +144,13 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 							if (existingSubnetMask == "")
 								existingSubnetMask = "255.255.255.0";
 
-							foreach(String HBAMacAddress in rkLanGwData.GetSubKeyNames())
+							foreach(String HBAMacAddress in rkDriverData.GetSubKeyNames())
 							{
-								using (RegistryKey rkInUse = rkLanGwData.OpenSubKey(HBAMacAddress))
+								using (RegistryKey rkInUse = rkDriverData.OpenSubKey(HBAMacAddress))
 								{
 									// Mac Address to display and return
 									macAddr = HBAMacAddress;
-									if (lanGwPortName == HBAMacAddress)
+									if (iscsiPortName == HBAMacAddress)
 									{
 										if (rkInUse.GetValue("IpAddress") != null)
 										{

@@ -225,9 +225,9 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 
 			try	{
 				// open write only access configuration file
-				StreamWriter reader = new StreamWriter(cfgPath, false, Encoding.Default, fsConfig.Length);
-				reader.Write(fsConfig);
-				reader.Close();
+				StreamWriter writer = new StreamWriter(cfgPath, false, Encoding.Default, fsConfig.Length);
+				writer.Write(fsConfig);
+				writer.Close();
 			}
 			catch(Exception exception)	{
 				m_log.Write(exception.Message);

@@ -253,15 +253,15 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			XmlAttribute mac = xdoc.CreateAttribute("MACAddress");
 			mac.Value = macAddr;
 
-			XmlAttribute dhcp = xdoc.CreateAttribute("IPAddress");
-			dhcp.Value = ipAddr;
+			XmlAttribute ip = xdoc.CreateAttribute("IPAddress");
+			ip.Value = ipAddr;
 
 			XmlAttribute sm = xdoc.CreateAttribute("SubnetMask");
 			sm.Value = subnetMask;
 
 			chan.Attributes.SetNamedItem(cap);
 			chan.Attributes.SetNamedItem(mac);
-			chan.Attributes.SetNamedItem(dhcp);
+			chan.Attributes.SetNamedItem(ip);
 			chan.Attributes.SetNamedItem(sm);
 			
 			return chan;

@@ -92,7 +92,6 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 				string manuf = "";
 				string desc = "";
 				string iscsiController = "";
-				int count = 0;
 
 				foreach (ManagementObject mInst in searcher.Get())
 				{
@@ -101,7 +100,6 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 					if ((manuf.Trim().IndexOf(@"QLogic") != -1) && (desc.Trim().IndexOf(@"iSCSI") != -1))
 					{
 						iscsiController = desc;	//default.
-						count++;
 					}
 				}
 
@@ -202,8 +200,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			}
 			catch (ManagementException e)
 			{
-				string s = $"Error enumerating iSCSI HBAs : {e.Message}";
-				m_log.Write(s, Logger.EventSeverity.Error);
+				m_log.Write($"Error enumerating iSCSI HBAs : {e.Message}", Logger.EventSeverity.Error);
 				return false;
 			}
 			catch (Exception e)
@@ -280,8 +277,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			}
 			catch (ManagementException e)
 			{
-				string s = $"Error enumerating FC HBAs : {e.Message}";
-				m_log.Write(s, Logger.EventSeverity.Error);
+				m_log.Write($"Error enumerating FC HBAs : {e.Message}", Logger.EventSeverity.Error);
 				return "";
 			}
 			catch (Exception e)
@@ -342,7 +338,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			}
 			else
 			{
-				strConfigFile = String.Format("{0}", FSS_CONFIG_LOCATION);
+				strConfigFile = FSS_CONFIG_LOCATION;
 				strCmdLine = String.Format("{0} {1} {2}", strConfigFile, LABELFILE_LOCATION, "-enum");
 			}
 
@@ -676,7 +672,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			try
 			{
 				string exe = SnfsCommonUtil.SnfsCommon.GetSnfsInstallDir() + @"\bin\cvlabel.exe";
-				string strArgs = String.Format("{0} {1}", "-l", "-G");
+				string strArgs = "-l -G";
 				string result = Utils.ExecuteGetResult(exe, strArgs);
 				if (String.Empty != result)
 				{

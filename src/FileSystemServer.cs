@@ -64,7 +64,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 
 		public bool IsFileSystemServer()
 		{
-			bool rc = false;;
+			bool rc = false;
 			// read from the registry value
 			Microsoft.Win32.RegistryKey roleKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( MAN_REG_KEY + @"\ServerRoles");
 			if (roleKey != null)
@@ -138,8 +138,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 				if (File.Exists(SNFSInstallDir + @"\config\fsmlist"))
 				{
 					streamReader = File.OpenText(SNFSInstallDir + @"\config\fsmlist");
-					string line;
-					line = streamReader.ReadToEnd();
+					string line = streamReader.ReadToEnd();
 					string[] serverPriority = line.Trim().Split(' ');
 					if (serverPriority[0].Trim().Equals(line.Trim()))
 						return (false);
@@ -633,8 +632,8 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			if( exportType < 0 || exportType > 2 )
 				return false;
 
-			uint use377M  = (exportType == 0) ? (uint)1 : (uint)0;
-			uint useArdXml = (exportType == 2) ? (uint)1 : (uint)0;
+			uint use377M  = (exportType == 0) ? 1u : 0u;
+			uint useArdXml = (exportType == 2) ? 1u : 0u;
 
 			Microsoft.Win32.RegistryKey key = null;
 			try {

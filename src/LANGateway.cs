@@ -315,7 +315,7 @@ namespace IxmeZo.Utility.SANConfig.SANServerInterface
 			try
 			{
 				string exe = SnfsCommonUtil.SnfsCommon.GetSnfsInstallDir() + @"\bin\cvlabel.exe";
-				string strArgs = String.Format("{0} {1}", "-l", "-G");
+				string strArgs = "-l -G";
 				string result = Utils.ExecuteGetResult(exe, strArgs);
 				if (String.Empty != result)
 				{
